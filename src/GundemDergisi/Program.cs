@@ -15,10 +15,10 @@ namespace GundemDergisi
 
                 List<Issue> iList = new List<Issue>();
 
-                Issue person1 = new Issue { Yazar = yazar, Konu = "Database First Mü? Code First Mü?", Icerik = "......" };
-                Issue person2 = new Issue { Yazar = yazar, Konu = "Sağlıklı Yaşam", Icerik = "......" };
-                iList.Add(person1);
-                iList.Add(person2);
+                Issue issue1 = new Issue { Yazar = yazar, Konu = "Database First Mü? Code First Mü?", Icerik = "......" };
+                Issue issue2 = new Issue { Yazar = yazar, Konu = "Sağlıklı Yaşam", Icerik = "......" };
+                iList.Add(issue1);
+                iList.Add(issue2);
 
                 Gundem gundem = new Gundem { YayinTarihi = DateTime.Today, IssueList = iList };
                 ctx.Gundemler.Add(gundem);
